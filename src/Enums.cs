@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty class; holds no members.
+/// </summary>
+public class Enums {
+}

@@ -20,7 +20,7 @@ public class ApplicationVersionController : MonoBehaviour
     {
 
     #if UNITY_IOS
-    return "iOS:" + Application.version + "." + VersionCode.VersionCode;
+    return "iOS:" + Application.version + "." + VersionCode.Version;
     #else
     return "Android:" + Application.version;
     #endif

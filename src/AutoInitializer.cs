@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Belravio;
 using Belravio.Audio;
-using Belravio.AdColony;
 
 public class AutoInitializer
 {

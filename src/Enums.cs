@@ -5,3 +5,11 @@ using UnityEngine;
 /// </summary>
 public class Enums {
 }
+
+public enum PowerupSubstate {
+    None, PowerupZoomIn, PowerupZoomOut, PowerupFlying
+}
+
+public enum BackgroundType {
+    Mountain, Desert, SnowMountain, Cave, Beach
+}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The MyGame scene as the editor wires it: each object and the fields that the game's scripts read.
-/// Art is blank placeholders; prefabs are inactive objects.
+/// Art is blank placeholders; prefabs are kept out of the scene, most of them inactive.
 /// </summary>
 public static class MyGameScene
 {
@@ -118,7 +118,8 @@ public static class MyGameScene
 		repeating.Sprite2 = Make("Sprite2", repeating.transform).AddComponent<SpriteRenderer>();
 		prefabs.RepeatingGroupPrefab = repeating;
 
-		RandomGroupController random = Make("RandomGroup", null, false).AddComponent<RandomGroupController>();
+		// Active, since its Init does not activate the copy that holds the layer's sprites.
+		RandomGroupController random = Make("RandomGroup").AddComponent<RandomGroupController>();
 		random.SpritePrefab = Make("BackgroundSprite", null, false).AddComponent<SpriteRenderer>();
 		prefabs.RandomGroupPrefab = random;
 
@@ -148,6 +149,11 @@ public static class MyGameScene
 		ShadowImageController shadowController = shadow.AddComponent<ShadowImageController>();
 		shadowController.spriteRenderer = shadowSprite;
 		prefabs.ShadowImagePrefab = shadowController;
+
+		foreach (GameObject prefab in new[] { block, repeating.gameObject, random.gameObject, random.SpritePrefab.gameObject, star, particles, prefabs.HighscoreLinePrefab.gameObject, fireworks, shadow })
+		{
+			Engine.MakePrefab(prefab);
+		}
 	}
 
 	/// <summary>One background theme: a far repeating layer, two random layers and its sky colours.</summary>

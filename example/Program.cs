@@ -36,7 +36,12 @@ public static class Shell
 	public static void Boot(int seed)
 	{
 		UnityEngine.Random.InitState(seed);
-		Engine.Boot(typeof(GameManager).Assembly, new Dictionary<string, Action> { { "MyGame", MyGameScene.Build } }, "MyGame");
+		// MyTop's scripts are not in the project: it loads as an empty scene.
+		Engine.Boot(typeof(GameManager).Assembly, new Dictionary<string, Action>
+		{
+			{ "MyGame", MyGameScene.Build },
+			{ "LevelEditor", () => new GameObject("LevelEditorManager").AddComponent<LevelEditorManager>() }
+		}, "MyGame");
 	}
 
 	/// <summary>Carries out one command; false for quit. Input commands act in the frame they run.</summary>

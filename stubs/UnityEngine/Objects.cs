@@ -227,19 +227,17 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public bool mute { get; set; }
 		public bool loop { get; set; }
-		public bool isPlaying { get; private set; }
 
 		public void Play()
 		{
-			isPlaying = true;
 			if (!mute && clip != null)
 			{
 				Console.WriteLine("music: " + clip.name);
 			}
 		}
 
-		public void Pause() { isPlaying = false; Console.WriteLine("music: paused"); }
-		public void UnPause() { isPlaying = clip != null; Console.WriteLine("music: resumed"); }
+		public void Pause() { Console.WriteLine("music: paused"); }
+		public void UnPause() { Console.WriteLine("music: resumed"); }
 
 		public void PlayOneShot(AudioClip oneShot, float volumeScale)
 		{

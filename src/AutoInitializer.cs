@@ -52,6 +52,7 @@ public class AutoInitializer
 		});
 		var gameObject = new GameObject("~AndroidAudioManager");
 		gameObject.AddComponent<AndroidAudioManager>();
+		Object.DontDestroyOnLoad(gameObject);
 
 	}
 }

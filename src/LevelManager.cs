@@ -149,7 +149,6 @@ public class LevelManager : MonoBehaviour {
             star.Init(new Vector3(lastPattern.Position + 230f, 115f * highestPosition));
             allStars.Add(star);
             nextStar += 80 + Random.Range(0, 40);
-            nextStar++;
         }
     }
 

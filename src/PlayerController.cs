@@ -254,7 +254,7 @@ public class PlayerController : MonoBehaviour
         {
             case State.Walking:
                 // Walking visuals are deferred: the sprite resets next frame, and rotation and
-                // animation reset the frame after.
+                // animation reset the frame after, unless the player has left Walking by then.
                 StartCoroutine(SetWalking());
                 break;
 
@@ -285,11 +285,13 @@ public class PlayerController : MonoBehaviour
     IEnumerator SetWalking()
     {
         yield return null;
+        if (currentState != State.Walking) yield break;
 
         PlayerSprite.sprite = WalkingSprites[0];
         walkingCounter = 0;
         rotation = 0;
         yield return null;
+        if (currentState != State.Walking) yield break;
 
         PlayerSprite.transform.rotation = Quaternion.Euler(Vector3.zero);
         PlayerAnimator.Play(WALKING);

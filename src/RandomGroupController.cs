@@ -86,7 +86,7 @@ public class RandomGroupController : MonoBehaviour
 		{
 			SpriteRenderer sprite = allSprites[i];
 			allSprites.Remove(sprite);
-			Destroy(sprite);
+			Destroy(sprite.gameObject);
 		}
 	}
 

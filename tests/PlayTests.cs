@@ -90,9 +90,17 @@ public class PlayTests
 		Assert.DoesNotContain("se_game_jump", fourth);
 		Assert.Equal(3, Play.Get<int>(Play.Runner, "jumpCounter"));
 
-		string landing = RunUntil("never", 120);
+		string landing = "";
+		for (int i = 0; i < 120 && Play.Runner.currentState != PlayerController.State.Walking; i++)
+		{
+			landing += Play.Do("wait 1");
+		}
 		Assert.Contains("sound: se_game_land_wav", landing);
 		Assert.Equal(0, Play.Get<int>(Play.Runner, "jumpCounter"));
+
+		// A jump straight after landing keeps its sprite.
+		Play.Do("tap; wait 3");
+		Assert.Same(Play.Runner.Jumping, Play.Runner.PlayerSprite.sprite);
 	}
 
 	[Fact]

@@ -179,6 +179,8 @@ public class ScreenTests
 	public void AndroidAudioPlaysEveryLoadedClipAndRefusesOthers()
 	{
 		Play.Boot();
+		Play.Do("key R; wait 2");
+		Assert.True(AndroidAudioManager.Instance != null, "native audio survives a scene load");
 		string log = Play.Capture(() =>
 		{
 			foreach (SE se in Enum.GetValues<SE>())
